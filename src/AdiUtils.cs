@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Halliburton.INSITE.ClassAdi;
+using Quabetro.INSITE.ClassAdi;
 
 namespace Elneto.Utilities
 {

@@ -753,4 +753,112 @@ namespace Elneto.Utilities
 		private AdiDB m_adi;
 		#endregion
 	}
+	/// <summary>
+	/// Static helpers that read the install's settings. They live in the registry under
+	/// HKEY_LOCAL_MACHINE (see the README for each key and value) and in clientconfiguration.xml
+	/// in the install folder.
+	/// </summary>
+	public static class PelvoTia
+	{
+		private const string InsiteKey = @"Software\Elneto\INSITE";
+		private const string InsiteCommunicationKey = @"Software\Elneto\INSITE\Communication Settings";
+		private const string StarCommunicationKey = @"Software\Elneto\staR\Configuration";
+
+		/// <summary>Values of the "Function Trace" setting read by StackTraceFilter.</summary>
+		public enum StackTraceLogMode
+		{
+			FunctionName = 0,
+			CompleteFunctionOverload = 1
+		}
+
+		public static string GetInsitePath() { return Convert.ToString(ReadSetting(InsiteKey, "Install Path")); }
+
+		public static string GetDownholeSoftwareFilePath() { return Convert.ToString(ReadSetting(InsiteKey, "Downhole Software Path")); }
+
+		/// <summary>The staR configuration key where staR is installed, else the main install's.</summary>
+		public static string GetCommunicationSettingRegistryPathForInsiteOrStar()
+		{
+			using (RegistryKey star = Registry.LocalMachine.OpenSubKey(StarCommunicationKey))
+			{
+				return star != null ? StarCommunicationKey : InsiteCommunicationKey;
+			}
+		}
+
+		/// <summary>Major.minor of the installed version, e.g. 7.4 for V7.4.10; unchanged when none is set.</summary>
+		public static void GetElnetoVersion(ref float version)
+		{
+			string installed = ReadSetting(InsiteKey, "Version") as string;
+			if (!String.IsNullOrEmpty(installed))
+			{
+				InsiteVersion parsed = new InsiteVersion(installed, 0);
+				version = float.Parse(parsed.Major + "." + parsed.Minor, System.Globalization.CultureInfo.InvariantCulture);
+			}
+		}
+
+		public static void GetInsiteVersion(out string version, out string build)
+		{
+			version = Convert.ToString(ReadSetting(InsiteKey, "Version"));
+			build = Convert.ToString(ReadSetting(InsiteKey, "Build"));
+		}
+
+		public static string GetProcessorName() { return Convert.ToString(ReadSetting(@"HARDWARE\DESCRIPTION\System\CentralProcessor\0", "ProcessorNameString")); }
+
+		public static int GetProcessorSpeed() { return Convert.ToInt32(ReadSetting(@"HARDWARE\DESCRIPTION\System\CentralProcessor\0", "~MHz")); }
+
+		/// <summary>String.Empty when the name is unknown.</summary>
+		public static string GetOSName() { return Convert.ToString(ReadSetting(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion", "ProductName")); }
+
+		/// <summary>Leaves factor unchanged when no factor is set.</summary>
+		public static void GetSleepDelayFromRegistry(ref float factor)
+		{
+			object setting = ReadSetting(GetCommunicationSettingRegistryPathForInsiteOrStar(), "Sleep Delay Factor");
+			if (setting != null) factor = Convert.ToSingle(setting, System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		public static int GetDelayBetweenCommandsSelectionFromRegistry() { return Convert.ToInt32(ReadSetting(GetCommunicationSettingRegistryPathForInsiteOrStar(), "Delay Between Commands")); }
+
+		public static int GetVoltageSelectionFromRegistry() { return Convert.ToInt32(ReadSetting(GetCommunicationSettingRegistryPathForInsiteOrStar(), "Voltage")); }
+
+		/// <summary>0 means Small; any other value means Large.</summary>
+		public static int GetSurfaceCardSignalSizeSelectionFromRegistry() { return Convert.ToInt32(ReadSetting(GetCommunicationSettingRegistryPathForInsiteOrStar(), "Surface Card Signal Size")); }
+
+		/// <summary>
+		/// The element at position currentOrder[i] goes to position newOrder[i]; positions that are
+		/// not named keep their element. For example {a, b, c} with {0, 1, 2} and {2, 0, 1} gives
+		/// {b, c, a}.
+		/// </summary>
+		public static T[] ReorderArray<T>(T[] array, int[] currentOrder, int[] newOrder)
+		{
+			T[] reordered = (T[])array.Clone();
+			for (int i = 0; i < currentOrder.Length; i++)
+			{
+				reordered[newOrder[i]] = array[currentOrder[i]];
+			}
+			return reordered;
+		}
+
+		/// <summary>
+		/// The network adapter named in clientconfiguration.xml in the install folder, as
+		/// &lt;ClientConfiguration&gt;&lt;NetworkAdapter&gt;name&lt;/NetworkAdapter&gt;&lt;/ClientConfiguration&gt;;
+		/// String.Empty when none is named.
+		/// </summary>
+		public static string GetSelectedAdapter()
+		{
+			string file = GetInsitePath() + @"\clientconfiguration.xml";
+			if (!System.IO.File.Exists(file)) return String.Empty;
+			System.Xml.XmlDocument configuration = new System.Xml.XmlDocument();
+			configuration.Load(file);
+			System.Xml.XmlNode adapter = configuration.SelectSingleNode("/ClientConfiguration/NetworkAdapter");
+			return adapter == null ? String.Empty : adapter.InnerText.Trim();
+		}
+
+		/// <summary>A value under HKEY_LOCAL_MACHINE, or null when the key or value is missing.</summary>
+		private static object ReadSetting(string subKey, string name)
+		{
+			using (RegistryKey key = Registry.LocalMachine.OpenSubKey(subKey))
+			{
+				return key == null ? null : key.GetValue(name);
+			}
+		}
+	}
 }

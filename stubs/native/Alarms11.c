@@ -1,0 +1,2 @@
+/* SKELETON (to be replaced) */
+void AlarmAdd(const char *server, const char *app, short severity, short category, const char *desc) { }
