@@ -19,16 +19,16 @@ namespace Elneto.Utilities
 			// version is Vmajor.minor.patch
 			if (version.StartsWith("V") || version.StartsWith("v"))
 			{
-				// Drops the leading V so the offsets below start at the major digit; without a
-				// prefix the string is used as is.
+				// Drops the leading V so the first part is the major number; without a prefix the
+				// string is used as is.
 				version = version.Substring(1, version.Length - 1);
 			}
 
-			// Each part is read as one character at a fixed offset, so "V1.2.3" parses but
-			// "1.10.0" takes Minor from "1" and ignores the rest.
-			Major = int.Parse(version.Substring(0, 1));
-			Minor = int.Parse(version.Substring(2, 1));
-			Patch = int.Parse(version.Substring(4, 1));
+			// The parts are split at the dots, so "V7.10.2" gives 7, 10 and 2.
+			string[] parts = version.Split('.');
+			Major = int.Parse(parts[0]);
+			Minor = int.Parse(parts[1]);
+			Patch = int.Parse(parts[2]);
 			Build = build;
 		}
 

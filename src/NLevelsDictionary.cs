@@ -14,8 +14,8 @@ namespace Elneto.Utilities
         private Dictionary<TKey, NLevelsDictionary<TKey, TValue>> _nLevelCollection = new Dictionary<TKey, NLevelsDictionary<TKey, TValue>>();
         private NLevelsDictionary<TKey, TValue> _parent;
         /// <summary>
-        /// Only the root fills this list. Re-adding the same sequence appends a duplicate entry,
-        /// although the value is replaced.
+        /// Only the root fills this list. Each sequence is listed once; re-adding it only replaces
+        /// the value.
         /// </summary>
         private List<TKey[]> _nLevelKeys = new List<TKey[]>();
 
@@ -116,11 +116,14 @@ namespace Elneto.Utilities
                 currentLevel = currentLevel._nLevelCollection[key];
             }
 
-            currentLevel._value = value;
-            currentLevel._isValueSet = true;
             // The caller's array is stored by reference, so changing it later alters the list that
             // NLevelKeys reports.
-            _nLevelKeys.Add(keys);
+            if (!currentLevel._isValueSet)
+            {
+                _nLevelKeys.Add(keys);
+            }
+            currentLevel._value = value;
+            currentLevel._isValueSet = true;
         }
 
         public bool ContainKey(TKey key)

@@ -340,9 +340,9 @@ namespace Elneto.Utilities
 				else
 				{
 					// Raw run: a count byte (1 to 63, top bits 00), followed by that many RGB
-					// triplets. The run stops at 64 pixels or at the first cached colour. That
-					// cached colour is encoded immediately, before the run header, so it comes
-					// first in the output stream.
+					// triplets. The run stops at 64 pixels or at the first cached colour, which is
+					// left for the next pass of the outer loop, so the output follows the pixel
+					// order.
 					List<byte> spanStack = new List<byte>();
 					spanStack.AddRange(new byte[] { r, g, b });
 					byte pixelCounter = 1;
@@ -355,7 +355,6 @@ namespace Elneto.Utilities
 						rgb = (r << 16) + (g << 8) + b;
 						if (colorCache.ContainsKey(rgb))
 						{
-							SearchForSpan(raw, colorCache, backgroundRGB, r, g, b, rgb, ref markupStack, ref index);
 							break;
 						}
 						spanStack.AddRange(new byte[] { r, g, b });

@@ -143,10 +143,15 @@ namespace Elneto.Utilities
     }
 
     /// <summary>
-    /// Writes nothing; console and trace output requested through AlarmEventLog is dropped.
+    /// Writes the message to the console and to Trace, one thread at a time.
     /// </summary>
     public static void WriteToConsoleAndTrace(String message)
     {
+      lock (_consoleTraceLock)
+      {
+        Console.WriteLine(message);
+        Trace.WriteLine(message);
+      }
     }
   }
 }

@@ -30,8 +30,7 @@ namespace Elneto.Utilities
     }
 
     /// <summary>
-    /// Static and only appended to, so each Scan call adds its servers again and earlier ones stay
-    /// in the list.
+    /// The servers that the current Scan call reached; each Scan starts it empty.
     /// </summary>
     private static List<String> _allServers = new List<string>();
     // Using this method cause for each folder, we want the newest, not the first one found
@@ -59,6 +58,7 @@ namespace Elneto.Utilities
     public static ArrayList Scan(bool withMinorVersions, int timeoutMilliseconds, Dictionary<string, string> lstServers = null)
     {
       List<string> servers = new List<string>();
+      _allServers.Clear();
 
       // Keep the list simple. Pass in a dictionary that contains the name of the server and its path.
       Dictionary<string, string> servList = new Dictionary<string, string>();

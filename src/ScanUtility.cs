@@ -75,8 +75,8 @@ namespace Elneto.Utilities
         return findAllProjectsInFolder(dicPath);
       }
 
-      // Sized from the first project list passed in; a later, longer list can index past the end.
-      if (m_bIsChecked == null)
+      // Sized to the project list being searched for; a list of another length gets new flags.
+      if (m_bIsChecked == null || m_bIsChecked.Length != projectList.Count)
       {
         m_bIsChecked = new bool[projectList.Count];
         for (int i = 0; i < m_bIsChecked.Length; ++i)
