@@ -306,14 +306,13 @@ namespace Elneto.Utilities
         int numRows = dataList[i].GetLength(0);
         int numCols = dataList[i].GetLength(1);
 
-        // A new sheet is added only for a non-empty grid, yet cells are written to Sheets[i]; an
-        // empty grid before a later one leaves sheet indexes out of step.
+        // Every grid after the first gets a new sheet, even an empty one, so grid i is written to Sheets[i].
+        if (i > 0)
+        {
+          xlBook.Sheets.Add();
+        }
         if (numRows > 0 && numCols > 0)
         {
-          if (i > 0)
-          {
-            xlBook.Sheets.Add();
-          }
           // Names are applied only when the name list has exactly one entry per grid; otherwise
           // the default sheet names stay.
           if (sheetNamesList != null && sheetNamesList.Count == dataList.Count && i < sheetNamesList.Count)
