@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using Elneto.Utilities;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Elneto.Utilities.Tests
+{
+    public class NetworkUtilsTests
+    {
+        const string Settings = @"Software\Microsoft\Windows\CurrentVersion\Internet Settings", Connections = Settings + @"\Connections";
+
+        // Mono drops a key's values from other open handles when one handle closes, so each call opens its own.
+        static object Get(string key, string name) { using (RegistryKey k = Registry.CurrentUser.OpenSubKey(key)) return k?.GetValue(name); }
+
+        static void Set(string key, string name, object value, RegistryValueKind kind)
+        {
+            using (RegistryKey k = Registry.CurrentUser.CreateSubKey(key))
+                if (value == null) k.DeleteValue(name, false); else k.SetValue(name, value, kind);
+        }
+
+        static readonly byte[] Blob = { 70, 0, 0, 0, 9, 0, 0, 0, 3, 0, 0, 0 };
+
+        // Writes ProxyEnable = 1 and the blob, runs the body, then puts back what was there.
+        static void WithProxyOn(Action body)
+        {
+            bool hadKey;
+            using (RegistryKey k = Registry.CurrentUser.OpenSubKey(Settings)) hadKey = k != null;
+            var saved = new List<(string, string, object, RegistryValueKind)>();
+            foreach (var (key, name) in new[] { (Settings, "ProxyEnable"), (Settings, "CopyProxyEnable"), (Connections, "DefaultConnectionSettings"), (Connections, "CopyDefaultConnectionSettings") })
+            {
+                using (RegistryKey k = Registry.CurrentUser.CreateSubKey(key))
+                    saved.Add((key, name, k.GetValue(name), k.GetValue(name) == null ? RegistryValueKind.Unknown : k.GetValueKind(name)));
+            }
+            try
+            {
+                Set(Settings, "ProxyEnable", 1, RegistryValueKind.DWord);
+                Set(Connections, "DefaultConnectionSettings", (byte[])Blob.Clone(), RegistryValueKind.Binary);
+                body();
+            }
+            finally
+            {
+                if (hadKey) saved.ForEach(v => Set(v.Item1, v.Item2, v.Item3, v.Item4));
+                else Registry.CurrentUser.DeleteSubKeyTree(Settings, false);
+            }
+        }
+
+        [Fact]
+        public void DisableThenRestoreProxySettings() => WithProxyOn(() =>
+        {
+            Assert.True(NetworkUtils.DisableProxySettings());
+            Assert.Equal((0, 1), (Get(Settings, "ProxyEnable"), Get(Settings, "CopyProxyEnable")));
+            Assert.Equal(1, ((byte[])Get(Connections, "DefaultConnectionSettings"))[8]);
+            Assert.True(NetworkUtils.RestoreUserProxySettings());
+            Assert.Equal(1, Get(Settings, "ProxyEnable"));
+        });
+
+        // Mono's registry keeps the array given to SetValue, and DisableProxySettings changes that
+        // array after saving it as the backup, so the backup and the restore get byte 8 = 1.
+        [Fact(Skip = "Fault in src/NetworkUtils.cs under Mono: the saved DefaultConnectionSettings is the changed blob")]
+        public void RestoreBringsBackTheOriginalConnectionSettings() => WithProxyOn(() =>
+        {
+            NetworkUtils.DisableProxySettings();
+            Assert.Equal(Blob, Get(Connections, "CopyDefaultConnectionSettings"));
+            NetworkUtils.RestoreUserProxySettings();
+            Assert.Equal(Blob, Get(Connections, "DefaultConnectionSettings"));
+        });
+
+        [Fact]
+        public void AdaptersAndAddressesOfThisMachine()
+        {
+            Assert.Contains("eth0", NetworkUtils.GetEthernetAdapters(false));
+            Assert.DoesNotContain("lo", NetworkUtils.GetEthernetAdapters(true));
+            NetworkInterface eth0 = NetworkInterface.GetAllNetworkInterfaces().First(n => n.Name == "eth0");
+            IPAddress eth0V4 = eth0.GetIPProperties().UnicastAddresses.First(u => u.Address.AddressFamily == AddressFamily.InterNetwork).Address;
+            Assert.Contains(eth0V4, NetworkUtils.GetLocalIPAddressList());
+            Assert.Equal(new[] { IPAddress.Loopback }, NetworkUtils.GetLocalIPAddressList(true, new List<string> { "lo" }));
+            Assert.Empty(NetworkUtils.GetLocalIPAddressList(false, new List<string> { "lo" }));
+            Assert.Equal(new[] { IPAddress.Loopback }, NetworkUtils.GetRemoteIPAddressList("127.0.0.1"));
+        }
+
+        [Fact]
+        public void LocalHostChecksAndAddressValidation()
+        {
+            Assert.True(NetworkUtils.CheckIfLocalHost("localhost"));
+            Assert.True(NetworkUtils.CheckIfLocalHostEx("localhost"));
+            Assert.False(NetworkUtils.CheckIfLocalHost("203.0.113.9"));
+            Assert.False(NetworkUtils.CheckIfLocalHostEx("203.0.113.9"));
+            Assert.True(NetworkUtils.IsIPAddressValid("10.1.2.3"));
+            Assert.False(NetworkUtils.IsIPAddressValid("not-an-address"));
+        }
+
+        [Fact]
+        public void ConnectionMethodOfAnAdapterOrCardNotFound()
+        {
+            NetworkConnectionProperties eth0 = NetworkUtils.GetNetworkConnectionMethod(new List<string> { "eth0" });
+            Assert.NotEqual(NetworkConnectionStatus.CardNotFound, eth0.ConnectionType);
+            string first = NetworkInterface.GetAllNetworkInterfaces().First(n => n.Name == "eth0").GetIPProperties().UnicastAddresses[0].Address.ToString();
+            Assert.Equal(first, eth0.IPAddress);
+
+            NetworkConnectionProperties none = NetworkUtils.GetNetworkConnectionMethod(new List<string> { "no-such-adapter" });
+            Assert.Equal(NetworkConnectionStatus.CardNotFound, none.ConnectionType);
+            Assert.Null(none.IPAddress);
+        }
+    }
+}

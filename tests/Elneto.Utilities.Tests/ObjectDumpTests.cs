@@ -1,0 +1,55 @@
+using System.Collections.Specialized;
+using System.IO;
+using System.Xml;
+using Elneto.Utilities;
+using Xunit;
+
+namespace Elneto.Utilities.Tests
+{
+    public class DumpSkipped { public int X; }
+    public class DumpNode
+    {
+        public int V; public int[] A; public DumpNode Next; public DumpSkipped Skip = new DumpSkipped();
+        public string S;
+    }
+
+    public class ObjectDumpTests
+    {
+        [Fact]
+        public void MemberValueStringListsPrimitivesStringsAndArraysOnly()
+        {
+            var o = new DumpNode { V = 5, A = new[] { 1, 2 }, Next = new DumpNode(), S = "x" };
+            Assert.Equal(" V : 5  A : [1 , 2 , ] S : x ", ObjectDump.GetMemberValueString(o, true));
+        }
+
+        static XmlDocument Dump(object o, int maxLevel, params string[] ignore)
+        {
+            string file = Path.GetTempFileName();
+            var types = new StringCollection();
+            types.AddRange(ignore);
+            ObjectDump.DumpMembersAndValuesInXML(o, file, maxLevel, types);
+            var doc = new XmlDocument();
+            doc.Load(file);
+            File.Delete(file);
+            return doc;
+        }
+
+        [Fact]
+        public void XmlDumpNestsStopsAtMaxLevelSkipsIgnoredTypesAndCycles()
+        {
+            var root = new DumpNode { V = 1, A = new[] { 3, 4 } };
+            root.Next = new DumpNode { V = 2, Next = root };
+            XmlDocument doc = Dump(root, 5, "String");
+            Assert.Equal("1", doc.SelectSingleNode("/*/V").InnerText);
+            Assert.Equal("3,4", doc.SelectSingleNode("/*/A[@Length='2']").InnerText);
+            Assert.Equal("2", doc.SelectSingleNode("/*/Next[@Type='DumpNode']/V").InnerText);
+            Assert.Equal("0", doc.SelectSingleNode("/*/Skip/X").InnerText);
+            Assert.Null(doc.SelectSingleNode("//S"));
+            Assert.False(doc.SelectSingleNode("/*/Next/Next").HasChildNodes);
+
+            doc = Dump(root, 0, "DumpSkipped", "String");
+            Assert.Null(doc.SelectSingleNode("//Skip"));
+            Assert.False(doc.SelectSingleNode("/*/Next").HasChildNodes);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using Elneto.Utilities;
+using Xunit;
+
+namespace Elneto.Utilities.Tests
+{
+    public class TEncodingTests
+    {
+        [Fact]
+        public void BuildJsVarNamesTheVariableWithSizeAndColourTable()
+        {
+            string file = Path.GetTempFileName();
+            using (var bmp = new Bitmap(5, 3))
+            {
+                using (var g = Graphics.FromImage(bmp)) g.Clear(Color.Red);
+                bmp.SetPixel(1, 1, Color.Blue);
+                bmp.Save(file, ImageFormat.Png);
+            }
+            TEncoding.BitmapInfo info = TEncoding.BuildJsVar(file, "logo");
+            File.Delete(file);
+            Assert.Equal((5, 3), (info.Width, info.Height));
+            Assert.StartsWith("logo = new TImage(5, 3,\r\n'", info.JsVar);
+            Assert.EndsWith("',\r\n'/wAA');", info.JsVar);
+        }
+    }
+}
