@@ -73,8 +73,9 @@ namespace Elneto.Utilities
                         // makes the whole call return false.
                         byte[] defaultConnectionSettings = (byte[])(myRegkeyConnections.GetValue("DefaultConnectionSettings"));
                                                 
-                        // Backup value first.
-                        myRegkeyConnections.SetValue("CopyDefaultConnectionSettings", defaultConnectionSettings, RegistryValueKind.Binary);
+                        // Backup value first, as a copy: Mono's registry keeps the array it is given,
+                        // so the change below would otherwise reach the backup too.
+                        myRegkeyConnections.SetValue("CopyDefaultConnectionSettings", defaultConnectionSettings.Clone(), RegistryValueKind.Binary);
 
                         // Only byte 8 of the blob changes, and the backup above keeps the full
                         // original blob. A blob shorter than nine bytes throws here.

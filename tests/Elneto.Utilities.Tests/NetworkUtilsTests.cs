@@ -49,24 +49,17 @@ namespace Elneto.Utilities.Tests
             }
         }
 
+        // Mono's registry keeps the array given to SetValue, so the backup must be a copy.
         [Fact]
         public void DisableThenRestoreProxySettings() => WithProxyOn(() =>
         {
             Assert.True(NetworkUtils.DisableProxySettings());
             Assert.Equal((0, 1), (Get(Settings, "ProxyEnable"), Get(Settings, "CopyProxyEnable")));
             Assert.Equal(1, ((byte[])Get(Connections, "DefaultConnectionSettings"))[8]);
+            Assert.Equal(Blob, Get(Connections, "CopyDefaultConnectionSettings"));
+
             Assert.True(NetworkUtils.RestoreUserProxySettings());
             Assert.Equal(1, Get(Settings, "ProxyEnable"));
-        });
-
-        // Mono's registry keeps the array given to SetValue, and DisableProxySettings changes that
-        // array after saving it as the backup, so the backup and the restore get byte 8 = 1.
-        [Fact(Skip = "Fault in src/NetworkUtils.cs under Mono: the saved DefaultConnectionSettings is the changed blob")]
-        public void RestoreBringsBackTheOriginalConnectionSettings() => WithProxyOn(() =>
-        {
-            NetworkUtils.DisableProxySettings();
-            Assert.Equal(Blob, Get(Connections, "CopyDefaultConnectionSettings"));
-            NetworkUtils.RestoreUserProxySettings();
             Assert.Equal(Blob, Get(Connections, "DefaultConnectionSettings"));
         });
 
