@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using Elneto.Utilities;
-using Microsoft.Win32;
 using Xunit;
 
 namespace Elneto.Utilities.Tests
@@ -92,24 +91,21 @@ namespace Elneto.Utilities.Tests
             string first = NewTempFolder(), second = NewTempFolder();
             Directory.CreateDirectory(Path.Combine(first, "V7.4.10"));
             Directory.CreateDirectory(Path.Combine(second, "V7.3.10"));
-            RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Elneto\INSITE");
-            object oldVersion = key.GetValue("Version");
             try
             {
-                key.SetValue("Version", "V7.4.10");
-                ScanForInsiteVersions.Scan(false, new Dictionary<string, string> { { "localhost", first + Path.DirectorySeparatorChar } });
+                using (new RegistrySettings().Set(RegistrySettings.Insite, "Version", "V7.4.10"))
+                {
+                    ScanForInsiteVersions.Scan(false, new Dictionary<string, string> { { "localhost", first + Path.DirectorySeparatorChar } });
 
-                ArrayList found = ScanForInsiteVersions.Scan(false,
-                    new Dictionary<string, string> { { "localhost", second + Path.DirectorySeparatorChar } });
+                    ArrayList found = ScanForInsiteVersions.Scan(false,
+                        new Dictionary<string, string> { { "localhost", second + Path.DirectorySeparatorChar } });
 
-                version_Path_Pair only = Assert.IsType<version_Path_Pair>(Assert.Single(found));
-                Assert.Equal("V7.3.10", only.getVersion());
+                    version_Path_Pair only = Assert.IsType<version_Path_Pair>(Assert.Single(found));
+                    Assert.Equal("V7.3.10", only.getVersion());
+                }
             }
             finally
             {
-                if (oldVersion == null) key.DeleteValue("Version", false);
-                else key.SetValue("Version", oldVersion);
-                key.Close();
                 Directory.Delete(first, true);
                 Directory.Delete(second, true);
             }

@@ -58,10 +58,7 @@ namespace Elneto.Utilities.Tests
         }
     }
 
-    /// <summary>
-    /// Kept apart because it touches NetworkUtils, whose static constructor meets Mono's missing OleDb
-    /// (see the brief); runs netsh and ipconfig from the repository's stubs/bin.
-    /// </summary>
+    /// <summary>Runs netsh and ipconfig from the repository's stubs/bin.</summary>
     public class NetworkCacheStandInTests
     {
         [Fact]

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Management;
 using System.Net.NetworkInformation;
-using Microsoft.Win32;
 using Xunit;
 
 namespace Elneto.Utilities.Tests
@@ -111,20 +110,16 @@ namespace Elneto.Utilities.Tests
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "clientconfiguration.xml"),
                 "<ClientConfiguration><NetworkAdapter>" + adapter + "</NetworkAdapter></ClientConfiguration>");
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Elneto\INSITE"))
+            try
             {
-                object saved = key.GetValue("Install Path");
-                key.SetValue("Install Path", folder);
-                try
+                using (new RegistrySettings().Set(RegistrySettings.Insite, "Install Path", folder))
                 {
                     test();
                 }
-                finally
-                {
-                    if (saved == null) key.DeleteValue("Install Path", false);
-                    else key.SetValue("Install Path", saved);
-                    Directory.Delete(folder, true);
-                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
             }
         }
     }

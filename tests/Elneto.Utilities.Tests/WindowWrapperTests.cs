@@ -2,17 +2,20 @@ using System.Windows.Forms;
 using Elneto.Utilities;
 using Xunit;
 
-public class WindowWrapperTests
+namespace Elneto.Utilities.Tests
 {
-    [Fact]
-    public void DialogShownWithAWrappedHandleIsOwnedByThatWindow()
+    public class WindowWrapperTests
     {
-        using (var owner = new Form())
-        using (var dialog = new Form())
+        [Fact]
+        public void DialogShownWithAWrappedHandleIsOwnedByThatWindow()
         {
-            dialog.Shown += (sender, e) => dialog.Close();
-            dialog.ShowDialog(new WindowWrapper(owner.Handle));
-            Assert.Same(owner, dialog.Owner);
+            using (var owner = new Form())
+            using (var dialog = new Form())
+            {
+                dialog.Shown += (sender, e) => dialog.Close();
+                dialog.ShowDialog(new WindowWrapper(owner.Handle));
+                Assert.Same(owner, dialog.Owner);
+            }
         }
     }
 }
