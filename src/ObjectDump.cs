@@ -306,7 +306,8 @@ namespace Elneto.Utilities
         int numRows = dataList[i].GetLength(0);
         int numCols = dataList[i].GetLength(1);
 
-        // Every grid after the first gets a new sheet, even an empty one, so grid i is written to Sheets[i].
+        // Every grid after the first gets a new sheet, even an empty one, so grid i is written to
+        // Sheets[i].
         if (i > 0)
         {
           xlBook.Sheets.Add();
