@@ -762,6 +762,7 @@ namespace Elneto.Utilities
 		private const string InsiteKey = @"Software\Elneto\INSITE";
 		private const string InsiteCommunicationKey = @"Software\Elneto\INSITE\Communication Settings";
 		private const string StarCommunicationKey = @"Software\Elneto\staR\Configuration";
+		private const string ProcessorKey = @"HARDWARE\DESCRIPTION\System\CentralProcessor\0";
 
 		/// <summary>Values of the "Function Trace" setting read by StackTraceFilter.</summary>
 		public enum StackTraceLogMode
@@ -800,9 +801,9 @@ namespace Elneto.Utilities
 			build = Convert.ToString(ReadSetting(InsiteKey, "Build"));
 		}
 
-		public static string GetProcessorName() { return Convert.ToString(ReadSetting(@"HARDWARE\DESCRIPTION\System\CentralProcessor\0", "ProcessorNameString")); }
+		public static string GetProcessorName() { return Convert.ToString(ReadSetting(ProcessorKey, "ProcessorNameString")); }
 
-		public static int GetProcessorSpeed() { return Convert.ToInt32(ReadSetting(@"HARDWARE\DESCRIPTION\System\CentralProcessor\0", "~MHz")); }
+		public static int GetProcessorSpeed() { return Convert.ToInt32(ReadSetting(ProcessorKey, "~MHz")); }
 
 		/// <summary>String.Empty when the name is unknown.</summary>
 		public static string GetOSName() { return Convert.ToString(ReadSetting(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion", "ProductName")); }
