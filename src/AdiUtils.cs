@@ -1060,8 +1060,9 @@ namespace Elneto.Utilities
             // Used to traverse up the tree of positions in the data
             string currentWell = well;
 
-            // As long as we are still successful in connecting and reading sidetrack
-            // information from the well info record, keep going.
+            // As long as we are still successful in connecting, reading sidetrack
+            // information from the well info record and finding a kickoff run, keep going.
+            bool sidetrack;
             do
             {
                 // Read the base well format string then convert it
@@ -1088,7 +1089,7 @@ namespace Elneto.Utilities
                 // history.
                 runsT.Reverse();
 
-                bool sidetrack = false;
+                sidetrack = false;
 
                 // Filter the runs that have been found in the parent well by checking depths
                 // of each run with the well on which these runs are found (not necessarily the initial well)
@@ -1124,7 +1125,7 @@ namespace Elneto.Utilities
                     output.Insert(0, new WellRunPair(well, "Well Based"));
                 }
             }
-            while (output.Count > 0 && output[0].Well.Equals(currentWell) == false);
+            while (sidetrack);
 
             // The "Well Based" markers were only needed during the walk, so none are returned.
             output.RemoveAll(delegate(WellRunPair pair) { return pair.Run.Equals("Well Based"); });

@@ -189,7 +189,7 @@ namespace Elneto.Utilities
           tempNode.Attributes.Append(memberType);
 
           // Check if this member is to be included.
-          if (f.FieldType.IsPrimitive || IsPrimitiveArrayType(f.FieldType))
+          if (f.FieldType.IsPrimitive || f.FieldType == typeof(String) || IsPrimitiveArrayType(f.FieldType))
           {
             // Display the value for primitive 1 dimentional array.
             if (IsPrimitiveArrayType(f.FieldType))
@@ -312,14 +312,11 @@ namespace Elneto.Utilities
         {
           xlBook.Sheets.Add();
         }
-        if (numRows > 0 && numCols > 0)
+        // Names are applied only when the name list has exactly one entry per grid; otherwise
+        // the default sheet names stay.
+        if (sheetNamesList != null && sheetNamesList.Count == dataList.Count && i < sheetNamesList.Count)
         {
-          // Names are applied only when the name list has exactly one entry per grid; otherwise
-          // the default sheet names stay.
-          if (sheetNamesList != null && sheetNamesList.Count == dataList.Count && i < sheetNamesList.Count)
-          {
-            xlBook.Sheets[i].Name = sheetNamesList[i];
-          }
+          xlBook.Sheets[i].Name = sheetNamesList[i];
         }
         for (int j = 0; j < numRows; ++j)
         {

@@ -340,14 +340,14 @@ namespace Elneto.Utilities
 				else
 				{
 					// Raw run: a count byte (1 to 63, top bits 00), followed by that many RGB
-					// triplets. The run stops at 64 pixels or at the first cached colour, which is
+					// triplets. The run stops at 63 pixels or at the first cached colour, which is
 					// left for the next pass of the outer loop, so the output follows the pixel
 					// order.
 					List<byte> spanStack = new List<byte>();
 					spanStack.AddRange(new byte[] { r, g, b });
 					byte pixelCounter = 1;
 					index += 3;
-					while (index < raw.Length && pixelCounter < RGB_Span_Limit)
+					while (index < raw.Length && pixelCounter < RGB_Span_Limit - 1)
 					{
 						r = raw[index];
 						g = raw[index + 1];

@@ -144,6 +144,7 @@ namespace Elneto.Utilities
           return false;
       }
       catch (PingException) { return false; }
+      catch (System.Net.Sockets.SocketException) { return false; }
     }
   }
   public class version_Path_Pair

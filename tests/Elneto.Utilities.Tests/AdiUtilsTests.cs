@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Elneto.Utilities;
 using Quabetro.INSITE.ClassAdi;
 using Xunit;
@@ -11,13 +12,14 @@ namespace Elneto.Utilities.Tests
     public class AdiUtilsTests : IDisposable
     {
         // Parent well P (runs 1-3) and well C, sidetracked from P at 1500 m; C's descriptor record lists
-        // well, run and description triples.
+        // well, run and description triples. ROOT, ST3 and ST4 make a chain of sidetracks.
         private const string Data = @"<AdiServer>
       <UnitType id='2' name='Temperature'>
         <Option name='degC' factor='1' offset='0' decimals='1' />
         <Option name='degF' factor='0.5555555555555556' offset='-17.77777777777778' decimals='1' />
       </UnitType>
       <Well id='P'>
+        <Run number='0'><Record name='Well Info' description=''><Bag name='ST Well ID'></Bag><Bag name='ST Time'>0</Bag><Bag name='ST Depth'>0</Bag></Record></Run>
         <Run number='1'><Record name='Run Info' description=''><Bag name='Start Depth'>0</Bag><Bag name='End Depth'>1000</Bag></Record></Run>
         <Run number='2'><Record name='Run Info' description=''><Bag name='Start Depth'>1000</Bag><Bag name='End Depth'>2000</Bag></Record>
           <Record name='Survey Old' description='X' /></Run>
@@ -39,6 +41,18 @@ namespace Elneto.Utilities.Tests
             <Private label='Old A'>AQ==</Private><Private label='Other'>Ag==</Private><Private label='Old B'>Aw==</Private>
             <Private label='XML_ParameterReport 1'>BA==</Private><Private label='XML Parameter Report 2'>BQ==</Private><Private label='XML Other'>Bg==</Private>
           </Record></Run>
+      </Well>
+      <Well id='ROOT'>
+        <Run number='1'><Record name='Run Info' description=''><Bag name='Start Depth'>0</Bag><Bag name='End Depth'>2500</Bag></Record></Run>
+      </Well>
+      <Well id='ST3'>
+        <Run number='0'><Record name='Well Info' description=''><Bag name='ST Well ID'>ROOT</Bag><Bag name='ST Time'>1</Bag><Bag name='ST Depth'>3000</Bag></Record></Run>
+        <Run number='8'><Record name='Run Info' description=''><Bag name='Start Depth'>3000</Bag><Bag name='End Depth'>4000</Bag></Record></Run>
+        <Run number='9'><Record name='Run Info' description=''><Bag name='Start Depth'>4000</Bag><Bag name='End Depth'>5000</Bag></Record></Run>
+      </Well>
+      <Well id='ST4'>
+        <Run number='0'><Record name='Well Info' description=''><Bag name='ST Well ID'>ST3</Bag><Bag name='ST Time'>2</Bag><Bag name='ST Depth'>3500</Bag></Record></Run>
+        <Run number='10' /><Run number='11' />
       </Well>
     </AdiServer>";
 
@@ -128,13 +142,18 @@ namespace Elneto.Utilities.Tests
         }
 
         [Fact]
-        public void SidetrackRunsStartWithTheParentRunsUpToTheKickoff()
+        public async Task SidetrackRunsStartWithTheParentRunsUpToTheKickoff()
         {
-            string error = null;
-            List<WellRunPair> runs = AdiUtils.QueryAllSidetrackRuns(_db, "C", ref error);
-
-            Assert.Equal(new[] { "P 0001", "P 0002", "C 0004", "C 0005" }, runs.Select(r => r.Well + " " + r.Run));
-            Assert.Equal("", error);
+            // C comes from P, whose Well Info names no parent; ST4 comes from ST3 (run 8), which
+            // comes from ROOT deeper than any ROOT run. Either walk ends where no kickoff run is found.
+            foreach (var chain in new[] { new { Well = "C", Runs = "P 0001,P 0002,C 0004,C 0005" }, new { Well = "ST4", Runs = "ST3 0008,ST4 0010,ST4 0011" } })
+            {
+                string error = null;
+                var walk = Task.Run(() => AdiUtils.QueryAllSidetrackRuns(_db, chain.Well, ref error));
+                Assert.Same(walk, await Task.WhenAny(walk, Task.Delay(10000)));
+                Assert.Equal(chain.Runs, string.Join(",", (await walk).Select(r => r.Well + " " + r.Run)));
+                Assert.Equal("", error);
+            }
         }
 
         [Fact]

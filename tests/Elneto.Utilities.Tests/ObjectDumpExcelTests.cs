@@ -63,6 +63,7 @@ public class ObjectDumpExcelTests
         WithExport(".xlsx", grids, new List<string> { "First", "Empty", "Third" }, book =>
         {
             Assert.Equal(3, book.NumberOfSheets);
+            Assert.Equal("Empty", book.GetSheetName(1));
             Assert.Equal("Third", book.GetSheetName(2));
             Assert.Equal("C", book.GetSheetAt(2).GetRow(0).GetCell(0).StringCellValue);
             Assert.Equal(3, book.GetSheetAt(2).GetRow(0).GetCell(1).NumericCellValue);

@@ -37,18 +37,19 @@ namespace Elneto.Utilities.Tests
         [Fact]
         public void XmlDumpNestsStopsAtMaxLevelSkipsIgnoredTypesAndCycles()
         {
-            var root = new DumpNode { V = 1, A = new[] { 3, 4 } };
+            var root = new DumpNode { V = 1, A = new[] { 3, 4 }, S = "mud" };
             root.Next = new DumpNode { V = 2, Next = root };
-            XmlDocument doc = Dump(root, 5, "String");
+            XmlDocument doc = Dump(root, 5);
             Assert.Equal("1", doc.SelectSingleNode("/*/V").InnerText);
             Assert.Equal("3,4", doc.SelectSingleNode("/*/A[@Length='2']").InnerText);
             Assert.Equal("2", doc.SelectSingleNode("/*/Next[@Type='DumpNode']/V").InnerText);
             Assert.Equal("0", doc.SelectSingleNode("/*/Skip/X").InnerText);
-            Assert.Null(doc.SelectSingleNode("//S"));
+            Assert.Equal("mud", doc.SelectSingleNode("/*/S[@Type='String']").InnerXml);
             Assert.False(doc.SelectSingleNode("/*/Next/Next").HasChildNodes);
 
             doc = Dump(root, 0, "DumpSkipped", "String");
             Assert.Null(doc.SelectSingleNode("//Skip"));
+            Assert.Null(doc.SelectSingleNode("//S"));
             Assert.False(doc.SelectSingleNode("/*/Next").HasChildNodes);
         }
     }

@@ -19,7 +19,7 @@ namespace Elneto.Utilities.Tests
             {
                 using (new RegistrySettings().Set(RegistrySettings.Insite, "Version", "V7.4.10"))
                 {
-                    var servers = new Dictionary<string, string> { { "localhost", root } };
+                    var servers = new Dictionary<string, string> { { "no-such-host.invalid", root + "x/" }, { "localhost", root } };
                     Func<System.Collections.ArrayList, string> names = l => string.Join(" ", l.Cast<version_Path_Pair>().Select(p => p.getVersion()));
                     Assert.Equal("Development V6.2.10 V7.4.10", names(ScanForInsiteVersions.Scan(false, servers)));
                     Assert.Equal("Development V6.2.3 V6.2.10 V7.4.10", names(ScanForInsiteVersions.Scan(true, 5000, servers)));

@@ -24,5 +24,20 @@ namespace Elneto.Utilities.Tests
             Assert.StartsWith("logo = new TImage(5, 3,\r\n'", info.JsVar);
             Assert.EndsWith("',\r\n'/wAA');", info.JsVar);
         }
+
+        [Fact]
+        public void BuildJsVarEndsARawRunAt63Pixels()
+        {
+            string file = Path.GetTempFileName();
+            using (var bmp = new Bitmap(69, 1))
+            {
+                for (int x = 0; x < 69; x++) bmp.SetPixel(x, 0, x < 66 ? Color.FromArgb(x, 1, 2) : Color.Red);
+                bmp.Save(file, ImageFormat.Png);
+            }
+            string jsVar = TEncoding.BuildJsVar(file, "row").JsVar;
+            File.Delete(file);
+            string image = jsVar.Substring(jsVar.IndexOf('\'') + 1, 4);
+            Assert.Equal(63, System.Convert.FromBase64String(image)[0]);
+        }
     }
 }
