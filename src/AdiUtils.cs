@@ -1116,18 +1116,10 @@ namespace Elneto.Utilities
                         output.Insert(0, new WellRunPair(parentWellInfo.Well, run));
                     }
                 }
-
-                // Add this at the end of the run list for the well because it covers the entire well, in every possible
-                // sidetrack. This way, we added "Well Based" to the runs of the parent well and every parent well afterwards.
-                wellDescriptions = connection.QueryRecDesc(well, "Well Based", "Well Info");
-                if (wellDescriptions != null && wellDescriptions.Count > 0)
-                {
-                    output.Insert(0, new WellRunPair(well, "Well Based"));
-                }
             }
             while (sidetrack);
 
-            // The "Well Based" markers were only needed during the walk, so none are returned.
+            // The "Well Based" marker is not returned.
             output.RemoveAll(delegate(WellRunPair pair) { return pair.Run.Equals("Well Based"); });
 
             return output;
