@@ -168,12 +168,12 @@ namespace Elneto.Utilities
 
         /// <summary>
         /// Builds a temporary communicator, applies the extended security status and tears the
-        /// communicator down. It returns 0 both when the server could not be reached and when the
-        /// native call returns 0.
+        /// communicator down. It returns the native status, 0 on success, or -1 when the server
+        /// could not be reached.
         /// </summary>
         public static int AdiExecSetSecurity(String server, String domain, String name, String password, int protocol)
         {
-            int status = 0;
+            int status = -1;
 
             int adi = AdiUtils.AdiCommConstruct(server);
 
@@ -211,11 +211,11 @@ namespace Elneto.Utilities
         
         /// <summary>
         /// This is the warehouse-configuration form of AdiExecSetSecurity. No credentials are
-        /// passed, only the protocol.
+        /// passed, only the protocol. As there, -1 means the server could not be reached.
         /// </summary>
         public static int AdiExecSetSecurityEx(String server, int protocol)
         {
-            int status = 0;
+            int status = -1;
 
             int adi = AdiUtils.AdiCommConstruct(server);
 
@@ -600,11 +600,11 @@ namespace Elneto.Utilities
             {
                 if (adiData != null)
                 {
-                    adiData.Close(); adiData = null;
+                    adiData.Close(); adiData.Dispose(); adiData = null;
                 }
                 if (adiPri != null)
                 {
-                    adiPri.Close(); adiPri = null;
+                    adiPri.Close(); adiPri.Dispose(); adiPri = null;
                 }
                 if (adiDB != null)
                 {
@@ -818,7 +818,9 @@ namespace Elneto.Utilities
 
             // Only the outermost level is sorted. The inner levels keep the order in which the
             // server returns them.
-            List<String> priList = GetKeyList(adiDB, order[0], new AdiBasePrimaryKey(partialKey));
+            AdiBasePrimaryKey topKey = new AdiBasePrimaryKey(partialKey);
+            List<String> priList = GetKeyList(adiDB, order[0], topKey);
+            topKey.Dispose();
             if (priList != null)
             {
                 priList.Sort();
@@ -888,6 +890,7 @@ namespace Elneto.Utilities
                                 RemovePriKey(partialKey, order[2], ref newKey);
                             }
                         }
+                        newKey.Dispose();
                     }
                 }
             }
@@ -959,6 +962,7 @@ namespace Elneto.Utilities
                     break;
             }
 
+            priKey.Dispose();
             priKey = myKey;
         }
 
@@ -1207,6 +1211,7 @@ namespace Elneto.Utilities
                                                             e.Message,
                                                             e.InnerException,
                                                             e.StackTrace);
+                                return returnValue;
                             }
                             finally
                             {
@@ -1333,6 +1338,7 @@ namespace Elneto.Utilities
                                                             e.Message,
                                                             e.InnerException,
                                                             e.StackTrace);
+                                return returnValue;
                             }
                             finally
                             {

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using Microsoft.Win32;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.NetworkInformation;
 using System.Data.OleDb;
 using System.Data;
@@ -59,8 +60,10 @@ namespace Elneto.Utilities
                     List<string> ValueNames = new List<string>(myRegkey.GetValueNames());
                     if (ValueNames.Contains("ProxyEnable"))
                     {
-                        // Save current Proxy Enable state in the registry first
-                        myRegkey.SetValue("CopyProxyEnable", myRegkey.GetValue("ProxyEnable"), RegistryValueKind.DWord);                        
+                        // Save current Proxy Enable state in the registry first, unless a backup that
+                        // RestoreUserProxySettings has not used yet holds the user's own value.
+                        if (!ValueNames.Contains("CopyProxyEnable"))
+                            myRegkey.SetValue("CopyProxyEnable", myRegkey.GetValue("ProxyEnable"), RegistryValueKind.DWord);                        
                      
                         myRegkey.SetValue("ProxyEnable", FORCED_PROXY_ENABLE);
                     }                    
@@ -74,8 +77,10 @@ namespace Elneto.Utilities
                         byte[] defaultConnectionSettings = (byte[])(myRegkeyConnections.GetValue("DefaultConnectionSettings"));
                                                 
                         // Backup value first, as a copy: Mono's registry keeps the array it is given,
-                        // so the change below would otherwise reach the backup too.
-                        myRegkeyConnections.SetValue("CopyDefaultConnectionSettings", defaultConnectionSettings.Clone(), RegistryValueKind.Binary);
+                        // so the change below would otherwise reach the backup too. As above, a backup
+                        // not yet restored is kept.
+                        if (!Connections.Contains("CopyDefaultConnectionSettings"))
+                            myRegkeyConnections.SetValue("CopyDefaultConnectionSettings", defaultConnectionSettings.Clone(), RegistryValueKind.Binary);
 
                         // Only byte 8 of the blob changes, and the backup above keeps the full
                         // original blob. A blob shorter than nine bytes throws here.
@@ -148,6 +153,14 @@ namespace Elneto.Utilities
                     // Only ProxyEnable and byte 8 are compared, not the whole blob.
                     if (VerifyStaticProxySettings(PROXY_ENABLE, defaultConnectionSettings[8]))
                     {
+                        // The backup is used up, so the next DisableProxySettings saves the settings
+                        // of that time.
+                        myRegkey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings", true);
+                        myRegkeyConnections = myRegkey.OpenSubKey("Connections", true);
+                        myRegkey.DeleteValue("CopyProxyEnable", false);
+                        myRegkeyConnections.DeleteValue("CopyDefaultConnectionSettings", false);
+                        myRegkey.Close();
+                        myRegkeyConnections.Close();
                         return true;
                     }
                 }
@@ -176,6 +189,7 @@ namespace Elneto.Utilities
                     // Unboxing assumes a DWORD. Any other kind throws and gives false.
                     if ((int)myRegkey.GetValue("ProxyEnable") != proxyEnable)
                     {
+                        myRegkey.Close();
                         return false;
                     }
                 }
@@ -189,6 +203,8 @@ namespace Elneto.Utilities
 
                     if (!actualdefaultConnectionSettings[8].Equals(defaultConnectionSettings))
                     {
+                        myRegkey.Close();
+                        myRegkeyConnections.Close();
                         return false;
                     }
                 }
@@ -216,6 +232,7 @@ namespace Elneto.Utilities
             p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             p.Start();
             p.WaitForExit();
+            p.Dispose();
 
             Process p1 = new Process();
             p1.StartInfo.FileName = "ipconfig";
@@ -223,6 +240,7 @@ namespace Elneto.Utilities
             p1.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             p1.Start();
             p1.WaitForExit();
+            p1.Dispose();
             return true;
         }
 
@@ -319,7 +337,7 @@ namespace Elneto.Utilities
         }
         
         /// <summary>
-        /// Reports the IPv4 mode and the first unicast address, gateway and mask. If several names
+        /// Reports the IPv4 mode and the first IPv4 address, gateway and mask. If several names
         /// match, the last matching adapter wins.
         /// </summary>
         public static NetworkConnectionProperties GetNetworkConnectionMethod(List<string> Adapters)
@@ -358,25 +376,26 @@ namespace Elneto.Utilities
                         }
                         
                         IPInterfaceProperties properties1 = adapter.GetIPProperties();                        
+                        // The first IPv4 entries, as a dual-stack adapter may list IPv6 addresses first.
+                        UnicastIPAddressInformation unicastIPv4 = properties1.UnicastAddresses.FirstOrDefault(u => u.Address.AddressFamily == AddressFamily.InterNetwork);
                         try
                         {
-                            // Index 0 may be an IPv6 address, and an empty list throws, which is
-                            // ignored. Each field that fails keeps its previous value.
-                            networkConnectionProperties.IPAddress = properties1.UnicastAddresses[0].Address.ToString();
+                            // With no IPv4 entry this throws, which is ignored. Each field that
+                            // fails keeps its previous value.
+                            networkConnectionProperties.IPAddress = unicastIPv4.Address.ToString();
                         }
                         catch { }
 
                         try
                         {
-                            networkConnectionProperties.DefaultGateWay = properties1.GatewayAddresses[0].Address.ToString();
+                            networkConnectionProperties.DefaultGateWay = properties1.GatewayAddresses.First(g => g.Address.AddressFamily == AddressFamily.InterNetwork).Address.ToString();
                         }
                         catch { }
 
                         try
                         {
-                            // The mask comes from the same index 0 entry as IPAddress, so the two
-                            // stay paired.
-                            networkConnectionProperties.SubnetMask = properties1.UnicastAddresses[0].IPv4Mask.ToString();
+                            // The mask comes from the same entry as IPAddress, so the two stay paired.
+                            networkConnectionProperties.SubnetMask = unicastIPv4.IPv4Mask.ToString();
                         }
                         catch { }                       
                     }
@@ -741,6 +760,7 @@ namespace Elneto.Utilities
                             count++;
                         }
                     }
+                    runningApps.Dispose();
                 }
             }
             catch(Exception)
@@ -753,9 +773,9 @@ namespace Elneto.Utilities
         
         public static int GetProcessesCountByAppName(string appName, string computerName)
         {
-            // This comparison is case-sensitive, so a name ending in .EXE gets .exe appended and
-            // then never matches.
-            if (!appName.EndsWith(".exe"))
+            // Windows process names ignore case, so .EXE counts as the extension and the names
+            // are compared without regard to case.
+            if (!appName.EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
             {
                 appName = appName + ".exe";
             }
@@ -770,11 +790,12 @@ namespace Elneto.Utilities
                     foreach (ManagementObject app in runningApps)
                     {
                         string appProcessName = app["Name"].ToString();
-                        if (appProcessName == appName)
+                        if (string.Equals(appProcessName, appName, StringComparison.OrdinalIgnoreCase))
                         {
                             count++;
                         }
                     }
+                    runningApps.Dispose();
                 }
             }
             catch (Exception)
@@ -800,13 +821,13 @@ namespace Elneto.Utilities
             int ret = -1;
             try
             {
-                if (!appName.EndsWith(".exe"))
+                if (!appName.EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
                 {
                     appName = appName + ".exe";
                 }
 
                 // Same -1, 0 or 1 convention. The name and the process id must both match, and the
-                // name match is case-sensitive.
+                // name match ignores case.
                 ManagementObjectCollection runningApps = GetAllRunningApps(computerName);
                 if (runningApps != null)
                 {
@@ -816,12 +837,13 @@ namespace Elneto.Utilities
                         string appProcessName = app["Name"].ToString();
                         int appProcessId = Convert.ToInt32(app["ProcessId"]);
 
-                        if ((appProcessName == appName) && (appProcessId == processId))
+                        if (string.Equals(appProcessName, appName, StringComparison.OrdinalIgnoreCase) && (appProcessId == processId))
                         {
                             ret = 1;
                             break;
                         }
                     }
+                    runningApps.Dispose();
                 }
             }
             catch (Exception)
@@ -846,6 +868,7 @@ namespace Elneto.Utilities
                 ms.Connect();
                 ManagementObjectSearcher searcher = new ManagementObjectSearcher(ms, selectQuery);
                 results = searcher.Get();
+                searcher.Dispose();
                 return results;
             }
             catch (Exception)

@@ -22,7 +22,7 @@ namespace Elneto.Utilities
         /// <summary>
         /// Uses OpenSubKey, so it only checks and never creates the key.
         /// </summary>
-        public bool Exists { get { return (Registry.LocalMachine.OpenSubKey(m_path) != null); } }
+        public bool Exists { get { using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(m_path)) return (rk != null); } }
 
         /// <summary>
         /// CreateSubKey creates the key under HKEY_LOCAL_MACHINE if it is missing, so writing and

@@ -138,6 +138,7 @@ namespace Elneto.Utilities
         Ping pingPong = new Ping();
         // A 120 ms timeout; a slow host counts as unreachable.
         PingReply try1 = pingPong.Send(serverName,120);
+        pingPong.Dispose();
         if (try1.Status == IPStatus.Success)
           return true;
         else

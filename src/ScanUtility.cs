@@ -33,8 +33,7 @@ namespace Elneto.Utilities
 
     public void setGUIApp()
     {
-      // Toggles rather than sets, so calling this twice leaves the GUI mode unchanged.
-      m_bGUI_Console_Toggle_IsGUI = !m_bGUI_Console_Toggle_IsGUI;
+      m_bGUI_Console_Toggle_IsGUI = true;
     }
 
     public void clear()
@@ -96,8 +95,11 @@ namespace Elneto.Utilities
       }
 
       DirectoryInfo dicInfo = new DirectoryInfo(dicPath);
-      DirectoryInfo[] subDics = dicInfo.GetDirectories();
-      FileInfo[] fileInfo = dicInfo.GetFiles();
+      DirectoryInfo[] subDics;
+      FileInfo[] fileInfo;
+      try { subDics = dicInfo.GetDirectories(); fileInfo = dicInfo.GetFiles(); }
+      // A folder the user may not read is skipped.
+      catch (UnauthorizedAccessException) { return m_internalProjectList; }
 
       if (!m_bGUI_Console_Toggle_IsGUI)
       {
@@ -167,8 +169,11 @@ namespace Elneto.Utilities
       }
 
       DirectoryInfo dicInfo = new DirectoryInfo(dicPath);
-      DirectoryInfo[] subDics = dicInfo.GetDirectories();
-      FileInfo[] fileInfo = dicInfo.GetFiles();
+      DirectoryInfo[] subDics;
+      FileInfo[] fileInfo;
+      try { subDics = dicInfo.GetDirectories(); fileInfo = dicInfo.GetFiles(); }
+      // A folder the user may not read is skipped.
+      catch (UnauthorizedAccessException) { return m_internalProjectList; }
 
       for (int i = 0; i < fileInfo.Length; i++)
       {
@@ -218,8 +223,11 @@ namespace Elneto.Utilities
 
 
       DirectoryInfo dicInfo = new DirectoryInfo(dicPath);
-      DirectoryInfo[] subDics = dicInfo.GetDirectories();
-      FileInfo[] fileInfo = dicInfo.GetFiles();
+      DirectoryInfo[] subDics;
+      FileInfo[] fileInfo;
+      try { subDics = dicInfo.GetDirectories(); fileInfo = dicInfo.GetFiles(); }
+      // A folder the user may not read is skipped.
+      catch (UnauthorizedAccessException) { return m_internalProjectList; }
 
       for (int i = 0; i < fileInfo.Length; i++)
       {
@@ -263,8 +271,11 @@ namespace Elneto.Utilities
 
 
       DirectoryInfo dicInfo = new DirectoryInfo(dicPath);
-      DirectoryInfo[] subDics = dicInfo.GetDirectories();
-      FileInfo[] fileInfo = dicInfo.GetFiles();
+      DirectoryInfo[] subDics;
+      FileInfo[] fileInfo;
+      try { subDics = dicInfo.GetDirectories(); fileInfo = dicInfo.GetFiles(); }
+      // A folder the user may not read is skipped.
+      catch (UnauthorizedAccessException) { return m_internalProjectList; }
 
       for (int i = 0; i < fileInfo.Length; i++)
       {

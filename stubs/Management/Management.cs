@@ -40,21 +40,23 @@ namespace System.Management
         public object this[string name] { get { return properties[name]; } }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         readonly List<ManagementObject> objects;
         internal ManagementObjectCollection(List<ManagementObject> objects) { this.objects = objects; }
         public int Count { get { return objects.Count; } }
         public IEnumerator GetEnumerator() { return objects.GetEnumerator(); }
+        public void Dispose() { objects.Clear(); }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         const string Condition = @"(\w+)\s*(=|<>)\s*(NULL|'(?:\\.|[^'\\])*')";
         readonly string query;
 
         public ManagementObjectSearcher(string query) { this.query = query; }
         public ManagementObjectSearcher(ManagementScope scope, SelectQuery query) { this.query = query.Text; }
+        public void Dispose() { }
 
         public ManagementObjectCollection Get()
         {

@@ -29,12 +29,12 @@ namespace Elneto.Utilities.Tests
         }
 
         [Fact]
-        public void SecurityCallsGiveZeroForASignInAndForAnUnreachableServer()
+        public void SecurityCallsGiveZeroForASignInAndAnErrorForAnUnreachableServer()
         {
             Assert.Equal(0, AdiUtils.AdiExecSetSecurity(_server, "DOMAIN", "user", null, 2));
             Assert.Equal(0, AdiUtils.AdiExecSetSecurityEx(_server, 1));
-            Assert.Equal(0, AdiUtils.AdiExecSetSecurity(_missing, "DOMAIN", "user", null, 2));
-            Assert.Equal(0, AdiUtils.AdiExecSetSecurityEx(_missing, 1));
+            Assert.NotEqual(0, AdiUtils.AdiExecSetSecurity(_missing, "DOMAIN", "user", null, 2));
+            Assert.NotEqual(0, AdiUtils.AdiExecSetSecurityEx(_missing, 1));
         }
 
         [Fact]

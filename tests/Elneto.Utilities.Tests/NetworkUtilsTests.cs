@@ -25,7 +25,7 @@ namespace Elneto.Utilities.Tests
 
         static readonly byte[] Blob = { 70, 0, 0, 0, 9, 0, 0, 0, 3, 0, 0, 0 };
 
-        // Writes ProxyEnable = 1 and the blob, runs the body, then puts back what was there.
+        // Writes ProxyEnable = 1 and the blob with no backup, runs the body, then puts back what was there.
         static void WithProxyOn(Action body)
         {
             bool hadKey;
@@ -40,6 +40,8 @@ namespace Elneto.Utilities.Tests
             {
                 Set(Settings, "ProxyEnable", 1, RegistryValueKind.DWord);
                 Set(Connections, "DefaultConnectionSettings", (byte[])Blob.Clone(), RegistryValueKind.Binary);
+                Set(Settings, "CopyProxyEnable", null, RegistryValueKind.Unknown);
+                Set(Connections, "CopyDefaultConnectionSettings", null, RegistryValueKind.Unknown);
                 body();
             }
             finally
@@ -49,7 +51,8 @@ namespace Elneto.Utilities.Tests
             }
         }
 
-        // Mono's registry keeps the array given to SetValue, so the backup must be a copy.
+        // Mono's registry keeps the array given to SetValue, so the backup must be a copy. A second
+        // disable before the restore keeps the user's settings; the next disable saves them afresh.
         [Fact]
         public void DisableThenRestoreProxySettings() => WithProxyOn(() =>
         {
@@ -58,9 +61,15 @@ namespace Elneto.Utilities.Tests
             Assert.Equal(1, ((byte[])Get(Connections, "DefaultConnectionSettings"))[8]);
             Assert.Equal(Blob, Get(Connections, "CopyDefaultConnectionSettings"));
 
+            Assert.True(NetworkUtils.DisableProxySettings());
             Assert.True(NetworkUtils.RestoreUserProxySettings());
             Assert.Equal(1, Get(Settings, "ProxyEnable"));
             Assert.Equal(Blob, Get(Connections, "DefaultConnectionSettings"));
+
+            Set(Settings, "ProxyEnable", 0, RegistryValueKind.DWord);
+            Assert.True(NetworkUtils.DisableProxySettings());
+            Assert.True(NetworkUtils.RestoreUserProxySettings());
+            Assert.Equal(0, Get(Settings, "ProxyEnable"));
         });
 
         [Fact]
@@ -92,8 +101,9 @@ namespace Elneto.Utilities.Tests
         {
             NetworkConnectionProperties eth0 = NetworkUtils.GetNetworkConnectionMethod(new List<string> { "eth0" });
             Assert.NotEqual(NetworkConnectionStatus.CardNotFound, eth0.ConnectionType);
-            string first = NetworkInterface.GetAllNetworkInterfaces().First(n => n.Name == "eth0").GetIPProperties().UnicastAddresses[0].Address.ToString();
-            Assert.Equal(first, eth0.IPAddress);
+            UnicastIPAddressInformation first = NetworkInterface.GetAllNetworkInterfaces().First(n => n.Name == "eth0").GetIPProperties()
+                .UnicastAddresses.First(u => u.Address.AddressFamily == AddressFamily.InterNetwork);
+            Assert.Equal((first.Address.ToString(), first.IPv4Mask.ToString()), (eth0.IPAddress, eth0.SubnetMask));
 
             NetworkConnectionProperties none = NetworkUtils.GetNetworkConnectionMethod(new List<string> { "no-such-adapter" });
             Assert.Equal(NetworkConnectionStatus.CardNotFound, none.ConnectionType);

@@ -18,7 +18,7 @@ namespace Elneto.Utilities.Tests
         }
 
         [Fact]
-        public void StartedAppIsCountedAndRunningOnlyByItsCaseSensitiveNameAndId()
+        public void StartedAppIsCountedAndRunningOnlyByItsNameAndId()
         {
             string name = "w" + Guid.NewGuid().ToString("N").Substring(0, 8);
             string exe = Path.Combine(Path.GetTempPath(), name);
@@ -28,8 +28,7 @@ namespace Elneto.Utilities.Tests
             {
                 Assert.Equal(1, NetworkUtils.GetProcessesCountByAppName(name, "."));
                 Assert.Equal(1, NetworkUtils.GetProcessesCountByAppName(name + ".exe", "."));
-                // ".EXE" gets ".exe" added, so it never matches.
-                Assert.Equal(0, NetworkUtils.GetProcessesCountByAppName(name + ".EXE", "."));
+                Assert.Equal(1, NetworkUtils.GetProcessesCountByAppName(name + ".EXE", "."));
                 Assert.Equal(1, NetworkUtils.IsAppRunning(".", app.Id, name));
                 Assert.Equal(0, NetworkUtils.IsAppRunning(".", Process.GetCurrentProcess().Id, name));
             }

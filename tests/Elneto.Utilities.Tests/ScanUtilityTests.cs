@@ -32,6 +32,28 @@ namespace Elneto.Utilities.Tests
         }
 
         [Fact]
+        public void AGuiAppSearchesWithoutConsoleOutputOrKeyPresses()
+        {
+            var scan = new ScanUtility();
+            scan.setGUIApp();
+            TextWriter output = Console.Out;
+            TextReader input = Console.In;
+            var written = new StringWriter();
+            Console.SetOut(written);
+            Console.SetIn(new StringReader(""));
+            try
+            {
+                Assert.Equal("a.csproj,d.csproj", Names(scan.findAllProjectsInFolder(root, new ArrayList { "A" }), f => f.Name));
+            }
+            finally
+            {
+                Console.SetOut(output);
+                Console.SetIn(input);
+            }
+            Assert.Equal("", written.ToString());
+        }
+
+        [Fact]
         public void NameListFormsSkipKnownNamesAndFilterByProjectType()
         {
             var known = new ArrayList { "b" };
