@@ -19,8 +19,17 @@ namespace Elneto.Utilities
     /// Shared by every dump call; holds each visited object so a cycle or a repeated reference is
     /// written once. Because it is static, concurrent dumps interfere.
     /// </summary>
-    static private Hashtable table = new Hashtable();
+    static private Hashtable table = new Hashtable(new ReferenceComparer());
     static private XmlDocument xmlDoc;
+
+    /// <summary>
+    /// Compares by reference, so distinct objects with equal values are each written.
+    /// </summary>
+    private class ReferenceComparer : IEqualityComparer
+    {
+      bool IEqualityComparer.Equals(object x, object y) { return ReferenceEquals(x, y); }
+      public int GetHashCode(object obj) { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj); }
+    }
 
     /// <summary>
     /// The primitiveOnly flag is not used; only primitive fields, strings and the nine primitive
@@ -91,7 +100,7 @@ namespace Elneto.Utilities
       table.Clear();
       xmlDoc = new XmlDocument();
       XmlNode node = xmlDoc.CreateNode(
-          XmlNodeType.Element, obj.GetType().FullName, "");
+          XmlNodeType.Element, XmlConvert.EncodeLocalName(obj.GetType().FullName), "");
       DumpMembersAndValuesInXML(obj, 0, node, false, maxLevel, typeOfClassOrStructToIgnore);
       xmlDoc.AppendChild(node);
       xmlDoc.Save(fileName);
@@ -134,6 +143,13 @@ namespace Elneto.Utilities
         return;  
       }
 
+      // A string, such as an element of a string array, is written as its text.
+      if (obj is String)
+      {
+        node.InnerText = (String)obj;
+        return;
+      }
+
       // If the type is a class you don't need to
       // check if you included it before.
       if (!objType.IsPrimitive)
@@ -160,8 +176,8 @@ namespace Elneto.Utilities
                               | BindingFlags.NonPublic  | BindingFlags.DeclaredOnly);
 
         // Only the direct base type's declared fields are added; fields from further up the
-        // hierarchy are not written.
-        FieldInfo[] fieldInfo2 = objType.BaseType.GetFields(BindingFlags.Instance | BindingFlags.Public
+        // hierarchy are not written. System.Object has no base type.
+        FieldInfo[] fieldInfo2 = objType.BaseType == null ? new FieldInfo[0] : objType.BaseType.GetFields(BindingFlags.Instance | BindingFlags.Public
                               | BindingFlags.NonPublic | BindingFlags.DeclaredOnly );
 
         fieldInfo = new FieldInfo[fieldInfo2.Length + fieldInfo1.Length];
@@ -181,7 +197,7 @@ namespace Elneto.Utilities
         {
 
           // Create XmlNode for this member.
-          XmlNode tempNode = xmlDoc.CreateElement(f.Name);
+          XmlNode tempNode = xmlDoc.CreateElement(XmlConvert.EncodeLocalName(f.Name));
           XmlAttribute memberType = xmlDoc.CreateAttribute("Type");
 
           memberType.Value = f.FieldType.Name;
@@ -202,17 +218,17 @@ namespace Elneto.Utilities
                 arrayLength.Value = a.Length + "";
                 tempNode.Attributes.Append(arrayLength);
 
-                // In the field contains array then set innerxml to the comma seperated array.
+                // In the field contains array then set innertext to the comma seperated array.
                 foreach (object o1 in a)
                 {
-                  // Each InnerXml assignment reparses the whole content, so a long array costs
+                  // Each InnerText assignment rebuilds the whole content, so a long array costs
                   // quadratic time; the trailing comma is stripped afterwards.
-                  tempNode.InnerXml += o1.ToString();
-                  tempNode.InnerXml += ",";
+                  tempNode.InnerText += o1.ToString();
+                  tempNode.InnerText += ",";
                 }
-                if (tempNode.InnerXml.EndsWith(","))
+                if (tempNode.InnerText.EndsWith(","))
                 {
-                  tempNode.InnerXml = tempNode.InnerXml.Remove(tempNode.InnerXml.Length - 1, 1);
+                  tempNode.InnerText = tempNode.InnerText.Remove(tempNode.InnerText.Length - 1, 1);
                 }
 
               }
@@ -228,8 +244,8 @@ namespace Elneto.Utilities
           }
           else if (!f.FieldType.IsPrimitive)
           {
-            // If the member is inherited from 1
-            // dimensional array.
+            // If the member is inherited from an
+            // array of any rank.
             if (f.FieldType.IsArray)
             {
               Array a = o as Array;
@@ -239,6 +255,8 @@ namespace Elneto.Utilities
                 arrayLength.Value = a.Length + "";
                 tempNode.Attributes.Append(arrayLength);
 
+                // Elements are taken in row-major order, so an array of any rank is written.
+                object[] elements = a.Cast<object>().ToArray();
                 for (int i = 0; i < a.Length; i++)
                 {
 
@@ -247,7 +265,7 @@ namespace Elneto.Utilities
                   XmlNode tempNode1 = xmlDoc.CreateElement(tempNode.Name + "_" + i);
                   
                   DumpMembersAndValuesInXML(
-                      a.GetValue(i), level + 1, tempNode1, primitiveOnly, maxLevel, typeOfClassOrStructToIgnore);
+                      elements[i], level + 1, tempNode1, primitiveOnly, maxLevel, typeOfClassOrStructToIgnore);
 
                   tempNode.AppendChild(tempNode1);
 

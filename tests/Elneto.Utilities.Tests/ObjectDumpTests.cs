@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Specialized;
 using System.IO;
 using System.Xml;
@@ -11,6 +12,14 @@ namespace Elneto.Utilities.Tests
     {
         public int V; public int[] A; public DumpNode Next; public DumpSkipped Skip = new DumpSkipped();
         public string S;
+    }
+    public class DumpBox<T>
+    {
+        public T Value { get; set; }
+        public object Lock = new object();
+        public DateTime Start, End;
+        public int[,] Grid;
+        public string[] Names;
     }
 
     public class ObjectDumpTests
@@ -51,6 +60,23 @@ namespace Elneto.Utilities.Tests
             Assert.Null(doc.SelectSingleNode("//Skip"));
             Assert.Null(doc.SelectSingleNode("//S"));
             Assert.False(doc.SelectSingleNode("/*/Next").HasChildNodes);
+        }
+
+        [Fact]
+        public void XmlDumpWritesAGenericClassWithAutoPropertyPlainObjectGridAndEqualValues()
+        {
+            var box = new DumpBox<int> { Value = 7, Start = new DateTime(2024, 5, 1), End = new DateTime(2024, 5, 1) };
+            box.Grid = new[,] { { 1, 2 }, { 3, 4 } };
+            box.Names = new[] { "mud", "mud" };
+            XmlElement root = Dump(box, 5).DocumentElement;
+            Assert.Equal(typeof(DumpBox<int>).FullName, XmlConvert.DecodeName(root.Name));
+            Assert.Equal("7", root[XmlConvert.EncodeLocalName("<Value>k__BackingField")].InnerText);
+            Assert.Equal("Object", root["Lock"].GetAttribute("Type"));
+            Assert.NotEqual("", root["End"].InnerText);
+            Assert.Equal(root["Start"].InnerXml, root["End"].InnerXml);
+            Assert.Equal("4", root["Grid"]["Grid_3"].InnerText);
+            Assert.Equal("mud", root["Names"]["Names_0"].InnerXml);
+            Assert.Equal("mud", root["Names"]["Names_1"].InnerXml);
         }
     }
 }
