@@ -291,9 +291,12 @@ namespace Elneto.Utilities
 				clut.Add((byte)(sorted[i].Key & 0xFF));
 			}
 			// Create the output string
-			string jsVar = BuildJSVar(CompressAndEncodeIntoB64(uncompressedData, colorCache, sorted[0].Key), Convert.ToBase64String(clut.ToArray()),
+			// Without cached colours there is no background; -1 matches no colour.
+			string jsVar = BuildJSVar(CompressAndEncodeIntoB64(uncompressedData, colorCache, sorted.Count > 0 ? sorted[0].Key : -1), Convert.ToBase64String(clut.ToArray()),
 							varName, bmp.Width, bmp.Height);
-			return new BitmapInfo(jsVar, bmp.Width, bmp.Height);
+			BitmapInfo info = new BitmapInfo(jsVar, bmp.Width, bmp.Height);
+			bmp.Dispose();
+			return info;
 		}
 
 		private static string BuildJSVar(string b64Image, string b64ColorCache, string varName, Int32 width, Int32 height)
@@ -302,7 +305,7 @@ namespace Elneto.Utilities
 			// follow, each closed by a string break. The final remainder is appended without a
 			// break, so the output is a quoted script string concatenation.
 			string b64Chunked = "'" + b64Image[0];
-			string b64ClutChunked = "'" + b64ColorCache[0];
+			string b64ClutChunked = "'" + b64ColorCache.Substring(0, Math.Min(1, b64ColorCache.Length));
 			// Chunk the B64 strings
 			int i = 1;
 			for (i = 1; i < b64Image.Length - 100; i += 100)
@@ -317,11 +320,11 @@ namespace Elneto.Utilities
 				b64ClutChunked += b64ColorCache.Substring(i, 100);
 				b64ClutChunked += "'+\r\n'";
 			}
-			b64ClutChunked += b64ColorCache.Substring(i);
+			b64ClutChunked += b64ColorCache.Substring(Math.Min(i, b64ColorCache.Length));
 
 			// Now build the js code
 			return string.Format("{0} = new TImage({1}, {2},\r\n{3}',\r\n{4}');",
-					varName, width, height, b64Chunked.TrimEnd(new Char[] { '+' }), b64ClutChunked.TrimEnd(new Char[] { '+' }));
+					varName, width, height, b64Chunked, b64ClutChunked);
 		}
 
 		private static string CompressAndEncodeIntoB64(byte[] raw, Dictionary<int, UInt16> colorCache, int backgroundRGB)

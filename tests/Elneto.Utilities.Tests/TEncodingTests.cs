@@ -39,5 +39,31 @@ namespace Elneto.Utilities.Tests
             string image = jsVar.Substring(jsVar.IndexOf('\'') + 1, 4);
             Assert.Equal(63, System.Convert.FromBase64String(image)[0]);
         }
+
+        static string JsVar(params Color[] row)
+        {
+            string file = Path.GetTempFileName();
+            using (var bmp = new Bitmap(row.Length, 1))
+            {
+                for (int x = 0; x < row.Length; x++) bmp.SetPixel(x, 0, row[x]);
+                bmp.Save(file, ImageFormat.Png);
+            }
+            string jsVar = TEncoding.BuildJsVar(file, "px").JsVar;
+            File.Delete(file);
+            return jsVar;
+        }
+
+        [Fact]
+        public void BuildJsVarWritesAnImageWithoutRepeatedColoursAsOneRawRunAndAnEmptyTable()
+        {
+            Assert.Equal("px = new TImage(2, 1,\r\n'Av8AAAAA/w==',\r\n'');", JsVar(Color.Red, Color.Blue));
+        }
+
+        [Fact]
+        public void BuildJsVarKeepsATableEndingInPlus()
+        {
+            Color c = Color.FromArgb(0, 0, 0x7E);
+            Assert.Equal("px = new TImage(3, 1,\r\n'wAM=',\r\n'AAB+');", JsVar(c, c, c));
+        }
     }
 }
