@@ -147,6 +147,11 @@ namespace Elneto.Utilities
 			for (int i = st.FrameCount-1;i>=1;i--)
 			{
 				mb = st.GetFrame(i).GetMethod();
+				// A frame without a method is skipped, as in the loop above.
+				if (mb == null)
+				{
+					continue;
+				}
 
 				// Still need these - for the next time Log is called
 				m_previousMethods.Add(mb);
